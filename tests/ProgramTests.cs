@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Stubs;
 using Xunit;
@@ -48,4 +49,19 @@ public class ProgramTests
         Assert.Contains(new TimeoutException().Message, Run(Program001, "Main"));
     }
 
+    [Theory]
+    [InlineData(Program001, "ReadAllChannels", "1010", "05.8720 02.7210 00.3920")]
+    [InlineData(Program001, "ReadSingleChannel", "1010", "05.8720")]
+    [InlineData(Program001, "ReadAllSwitchChannels", "1010", "True False True False")]
+    [InlineData(Program001, "ReadSingleSwitchChannel", "0101", "False")]
+    [InlineData(Program002, "Main", "1010", "05.8720")]
+    [InlineData(Program002, "ReadAllChannels", "1010", "05.8720 02.7210 00.3920")]
+    [InlineData(Program002, "ReadAllSwitchChannels", "1010", "True False True False")]
+    public void ReadDemoPrintsEachChannel(string program, string method, string switches, string values)
+    {
+        using var module = new AsciiModule("COM3", "01", "5.872,2.721,0.392", switches);
+
+        var expected = values.Split(' ').Select((value, i) => $"通道{i + 1},Value:{value}");
+        Assert.Equal(expected, Run(program, method).Where(line => line.StartsWith("通道")));
+    }
 }

@@ -67,10 +67,9 @@ namespace ascii.demo.pritenix
                 if (!string.IsNullOrEmpty(readLine))
                 {
                     Console.WriteLine("接收数据：" + readLine);
-                    // Only the first two characters are dropped. For "!01+05.8720+02.7210+00.3920"
-                    // this leaves "1+05.8720+02.7210+00.3920", which splits into "1", "05.8720",
-                    // "02.7210" and "00.3920", so four channels print and the first value is "1".
-                    var channelInfo = readLine.Trim().Remove(0, 2).Split('+');
+                    // "!01" and the first sign are dropped, so "!01+05.8720+02.7210+00.3920" splits
+                    // into "05.8720", "02.7210" and "00.3920".
+                    var channelInfo = readLine.Trim().Remove(0, 4).Split('+');
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i,channelInfo[i - 1]));
@@ -116,8 +115,8 @@ namespace ascii.demo.pritenix
                 {
                     Console.WriteLine("接收数据：" + readLine);
                     // The single-channel reply "!01;05.8720" has no '+', so Split gives one
-                    // element, "1;05.8720", and only channel 1 prints.
-                    var channelInfo = readLine.Trim().Remove(0, 2).Split('+');
+                    // element, "05.8720", and only channel 1 prints.
+                    var channelInfo = readLine.Trim().Remove(0, 4).Split('+');
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i, channelInfo[i - 1]));
@@ -153,14 +152,11 @@ namespace ascii.demo.pritenix
                 if (!string.IsNullOrEmpty(readLine))
                 {
                     Console.WriteLine("接收数据：" + readLine);
-                    // Only the leading '!' is removed, so for "!01K1" every remaining character,
-                    // "01K1", is shown as its own channel.
-                    var channelInfo = readLine.Trim().Remove(0, 1);
+                    // "!01K" is removed, so for "!01K1010" every remaining character is one channel.
+                    var channelInfo = readLine.Trim().Remove(0, 4);
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
-                        // Any character other than NUL counts as true, so a '0' digit also prints
-                        // True.
-                        bool value = channelInfo[i - 1] > '\0' ? true : false;
+                        bool value = channelInfo[i - 1] == '1' ? true : false;
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i, value));
                     }
                 }
@@ -194,10 +190,10 @@ namespace ascii.demo.pritenix
                 if (!string.IsNullOrEmpty(readLine))
                 {
                     Console.WriteLine("接收数据：" + readLine);
-                    var channelInfo = readLine.Trim().Remove(0, 1);
+                    var channelInfo = readLine.Trim().Remove(0, 4);
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
-                        bool value = channelInfo[i - 1] > '\0' ? true : false;
+                        bool value = channelInfo[i - 1] == '1' ? true : false;
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i, value));
                     }
                 }

@@ -49,10 +49,10 @@ namespace testAscii
                 if (!String.IsNullOrEmpty(receMsg))
                 {
                     Console.WriteLine("接收数据：" + receMsg);
-                    // Same parsing as the single-channel read: the two leading characters are
+                    // Same parsing as the single-channel read: the four leading characters are
                     // dropped and values are split on '+', so a value carrying a '-' sign stays
                     // joined to its neighbour in one entry.
-                    var receMsgValues = receMsg.Trim().Remove(0, 2).Split('+');
+                    var receMsgValues = receMsg.Trim().Remove(0, 4).Split('+');
                     // Channel numbers are 1-based for display while the array index is 0-based.
                     for (var channelIndex = 1; channelIndex <= receMsgValues.Length; channelIndex++)
                     {
@@ -88,11 +88,9 @@ namespace testAscii
                 if (!String.IsNullOrEmpty(receMsg))
                 {
                     Console.WriteLine("接收数据：" + receMsg);
-                    // Remove(0, 2) assumes the reply starts with a two-character prefix before the
-                    // first value; a reply shorter than two characters after Trim throws
-                    // ArgumentOutOfRangeException. Split('+') leaves an empty first entry when the
-                    // prefix is followed directly by '+', so channel 1 may print blank.
-                    var receMsgValues = receMsg.Trim().Remove(0, 2).Split('+');
+                    // Remove(0, 4) drops the reply's "!01;" prefix before the value; a reply shorter
+                    // than four characters after Trim throws ArgumentOutOfRangeException.
+                    var receMsgValues = receMsg.Trim().Remove(0, 4).Split('+');
                     for (var channelIndex = 1; channelIndex <= receMsgValues.Length; channelIndex++)
                     {
                         Console.WriteLine($"通道{channelIndex},Value:{receMsgValues[channelIndex - 1]}");
@@ -117,7 +115,7 @@ namespace testAscii
                 serialPort.Open();
 
                 //发送
-                var sendMsg = "#011\r\n";
+                var sendMsg = "#01K\r\n";
                 byte[] sendBytes = Encoding.Default.GetBytes(sendMsg);
                 Console.WriteLine("发送数据：" + sendMsg.Trim());
                 serialPort.Write(sendBytes, 0, sendBytes.Length);
@@ -127,10 +125,10 @@ namespace testAscii
                 if (!String.IsNullOrEmpty(receMsg))
                 {
                     Console.WriteLine("接收数据：" + receMsg);
-                    var receMsgValues = receMsg.Trim().Remove(0, 2).Split('+');
+                    var receMsgValues = receMsg.Trim().Remove(0, 4);
                     for (var channelIndex = 1; channelIndex <= receMsgValues.Length; channelIndex++)
                     {
-                        Console.WriteLine($"通道{channelIndex},Value:{receMsgValues[channelIndex - 1]}");
+                        Console.WriteLine($"通道{channelIndex},Value:{receMsgValues[channelIndex - 1] == '1'}");
                     }
                 }
             }
