@@ -57,9 +57,11 @@ public class ProgramTests
     [InlineData(Program002, "Main", "1010", "05.8720")]
     [InlineData(Program002, "ReadAllChannels", "1010", "05.8720 02.7210 00.3920")]
     [InlineData(Program002, "ReadAllSwitchChannels", "1010", "True False True False")]
-    public void ReadDemoPrintsEachChannel(string program, string method, string switches, string values)
+    [InlineData(Program001, "ReadAllChannels", "1010", "-05.8720 02.7210 -00.3920", "-5.872,2.721,-0.392")]
+    [InlineData(Program002, "ReadAllChannels", "1010", "-05.8720 02.7210 -00.3920", "-5.872,2.721,-0.392")]
+    public void ReadDemoPrintsEachChannel(string program, string method, string switches, string values, string analog = "5.872,2.721,0.392")
     {
-        using var module = new AsciiModule("COM3", "01", "5.872,2.721,0.392", switches);
+        using var module = new AsciiModule("COM3", "01", analog, switches);
 
         var expected = values.Split(' ').Select((value, i) => $"通道{i + 1},Value:{value}");
         Assert.Equal(expected, Run(program, method).Where(line => line.StartsWith("通道")));

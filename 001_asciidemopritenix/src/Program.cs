@@ -67,9 +67,9 @@ namespace ascii.demo.pritenix
                 if (!string.IsNullOrEmpty(readLine))
                 {
                     Console.WriteLine("接收数据：" + readLine);
-                    // "!01" and the first sign are dropped, so "!01+05.8720+02.7210+00.3920" splits
-                    // into "05.8720", "02.7210" and "00.3920".
-                    var channelInfo = readLine.Trim().Remove(0, 4).Split('+');
+                    // "!01" is dropped and each value splits off at its sign, so
+                    // "!01+05.8720-02.7210+00.3920" gives "05.8720", "-02.7210" and "00.3920".
+                    var channelInfo = readLine.Trim().Remove(0, 3).Replace("-", "+-").Split(new[] { '+' }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i,channelInfo[i - 1]));

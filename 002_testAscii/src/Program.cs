@@ -33,6 +33,7 @@ namespace testAscii
                 serialPort.DataBits = 8;      //数据位
                 serialPort.Parity = Parity.None; //校验位
                 serialPort.StopBits = StopBits.One;//停止位
+                serialPort.ReadTimeout = 1000;
                 Console.WriteLine($"打开串口：{SerialPortName},波特率：{serialPort.BaudRate}，数据位：{serialPort.DataBits}");
                 serialPort.Open();
 
@@ -49,10 +50,9 @@ namespace testAscii
                 if (!String.IsNullOrEmpty(receMsg))
                 {
                     Console.WriteLine("接收数据：" + receMsg);
-                    // Same parsing as the single-channel read: the four leading characters are
-                    // dropped and values are split on '+', so a value carrying a '-' sign stays
-                    // joined to its neighbour in one entry.
-                    var receMsgValues = receMsg.Trim().Remove(0, 4).Split('+');
+                    // The "!01" prefix is dropped and each value splits off at its '+' or '-' sign,
+                    // which a negative value keeps.
+                    var receMsgValues = receMsg.Trim().Remove(0, 3).Replace("-", "+-").Split(new[] { '+' }, StringSplitOptions.RemoveEmptyEntries);
                     // Channel numbers are 1-based for display while the array index is 0-based.
                     for (var channelIndex = 1; channelIndex <= receMsgValues.Length; channelIndex++)
                     {
@@ -74,6 +74,7 @@ namespace testAscii
                 serialPort.DataBits = 8;      //数据位
                 serialPort.Parity = Parity.None; //校验位
                 serialPort.StopBits = StopBits.One;//停止位
+                serialPort.ReadTimeout = 1000;
                 Console.WriteLine($"打开串口：{SerialPortName},波特率：{serialPort.BaudRate}，数据位：{serialPort.DataBits}");
                 serialPort.Open();
 
@@ -111,6 +112,7 @@ namespace testAscii
                 serialPort.DataBits = 8;      //数据位
                 serialPort.Parity = Parity.None; //校验位
                 serialPort.StopBits = StopBits.One;//停止位
+                serialPort.ReadTimeout = 1000;
                 Console.WriteLine($"打开串口：{SerialPortName},波特率：{serialPort.BaudRate}，数据位：{serialPort.DataBits}");
                 serialPort.Open();
 
