@@ -156,7 +156,7 @@ namespace ascii.demo.pritenix
                     var channelInfo = readLine.Trim().Remove(0, 4);
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
-                        bool value = channelInfo[i - 1] == '1' ? true : false;
+                        bool value = channelInfo[i - 1] == '1';
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i, value));
                     }
                 }
@@ -193,7 +193,7 @@ namespace ascii.demo.pritenix
                     var channelInfo = readLine.Trim().Remove(0, 4);
                     for (int i = 1; i <= channelInfo.Length; i++)
                     {
-                        bool value = channelInfo[i - 1] == '1' ? true : false;
+                        bool value = channelInfo[i - 1] == '1';
                         Console.WriteLine(string.Format("通道{0},Value:{1}", i, value));
                     }
                 }
